@@ -57,7 +57,7 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
         var cursor = new ILCursor(context);
         var found = cursor.TryGotoNext(
             x => x.MatchLdcR4(1f),
-            x => x.MatchCallvirt<ChunkSoundEmitter>("PlaySound"),
+            x => x.MatchCallvirt<Room>("PlaySound"),
             x => x.MatchPop(),
             x => x.MatchLdarg(0),
             x => x.MatchLdcI4(0),
@@ -120,9 +120,8 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
         
         var rand = random.NextDouble();
         if(rand > options.YippeeLaunchChance.Value) return;
-        // Fixed pitch 1; this trigger has no pitch option.
         if(player.superLaunchJump >= 20)
-            PlayYippee(player.mainBodyChunk, options.VolumeYippeeLaunch.Value, 1);
+            PlayYippee(player.mainBodyChunk, options.VolumeYippeeLaunch.Value, options.PitchYippeeLaunch.Value);
     }
 
     private void ScavJumpHookIL(ILContext context)

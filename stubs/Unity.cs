@@ -71,7 +71,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Y = 121 }
+    public enum KeyCode { Y = 121 }
 
     public struct Vector2
     {

@@ -201,6 +201,28 @@ public class TimeBasedExecutorTests
     }
 
     [Fact]
+    public void ACallbackThatThrowsOrCancelsLosesNoOtherAction()
+    {
+        var executor = new GameObject().AddComponent<TimeBasedExecutor>();
+        var ran = new List<string>();
+        executor.ExecuteAtTime(() => ran.Add("first"), Time.time);
+        executor.ExecuteAtTime(() => throw new InvalidOperationException(), Time.time);
+        executor.ExecuteAtTime(() => ran.Add("after the throw"), Time.time);
+        Assert.ThrowsAny<Exception>(() => Time.Step(0.05f));
+        Time.Step(0.05f);
+        TimeBasedExecutor.TimedAction[] queued = null;
+        executor.ExecuteAtTime(() => ran.Add("cancelled"), Time.time + 0.1f);
+        executor.ExecuteAtTime(() => { foreach (var action in queued) action.Cancel(); }, Time.time);
+        executor.ExecuteAtTime(() => ran.Add("after the cancel"), Time.time);
+        queued = TimeBasedExecutor.Actions.Take(2).ToArray();
+        Time.Step(0.05f);
+        Time.Step(0.1f);
+        Assert.Equal(new[] { "first", "after the throw", "after the cancel" }, ran);
+        Assert.Empty(TimeBasedExecutor.Actions);
+        executor.enabled = false;
+    }
+
+    [Fact]
     public void TimedActionRefusesANullActionAndANegativeTime()
     {
         Assert.Throws<ArgumentException>(() => new TimeBasedExecutor.TimedAction(null, 1));

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using BepInEx;
 using Mono.Cecil.Cil;
 using MoreSlugcats;
@@ -356,38 +357,33 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
     }
 
     /// <summary>
-    /// These flags are single fields shared by every jetfish, not per-creature state.
+    /// isInWater is set afresh each frame; prevIsInWater is kept for each jetfish.
     /// </summary>
     private bool isInWater = false;
-    private bool prevIsInWater = false;
+    private readonly ConditionalWeakTable<JetFish, StrongBox<bool>> prevIsInWater = new();
     private void JetFishUpdateHook(On.JetFish.orig_Update orig, JetFish self, bool eu)
     {
         if (!options.EnableYippeeJetfishSurfacing.Value) goto up;
         if (!options.EnableYippeeTransient) goto up;
         var rand = random.NextDouble();
         var pitchy = options.PitchYippeeJetfishSurface.Value;
-        if(rand > options.YippeeJetfishSurfaceChance.Value)
-        {
-            goto up;
-        }
-        // On frames where the chance roll fails, the code below is skipped and prevIsInWater keeps
-        // its older value.
+        var prevInWater = prevIsInWater.GetOrCreateValue(self);
         if (self.Submersion == 0)
             isInWater = false;
         else
             isInWater = true;
 
         System.Diagnostics.Debug.WriteLine(self.mainBodyChunk.vel.y);
-        // Fires only on the frame Submersion drops to 0, while moving upward faster than 10, and
-        // at least 0.8 s after the previous jetfish cry.
-        if (isInWater != prevIsInWater && !isInWater && Time.time - prevYippeeTimeSecs > yippeeCooldownSecs
+        // Fires only on the frame Submersion drops to 0, if the chance roll passes, while moving
+        // upward faster than 10, and at least 0.8 s after the previous jetfish cry.
+        if (isInWater != prevInWater.Value && !isInWater && rand <= options.YippeeJetfishSurfaceChance.Value && Time.time - prevYippeeTimeSecs > yippeeCooldownSecs
             && self.mainBodyChunk.vel.y > yippeeVelocityRequirement)
         {
             prevYippeeTimeSecs = Time.time;
             PlayYippee(self.mainBodyChunk, options.VolumeYippeeJetfishSurface.Value, pitchy);
         }
 
-        prevIsInWater = isInWater;
+        prevInWater.Value = isInWater;
 
     up:
         orig(self, eu);
@@ -402,9 +398,9 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
         {
             Action YippeeAction = () =>
             {
-                // A null chunk skips the sound. The lambda captures the chunk, so it plays from
-                // wherever that chunk is when the timer fires.
-                chunk?.owner.room.PlaySound(
+                // A null chunk, or a creature no longer in a room, skips the sound. The lambda
+                // captures the chunk, so it plays from wherever that chunk is when the timer fires.
+                chunk?.owner.room?.PlaySound(
                         YIPPEESounds.YippeeWav,
                         chunk,
                         false,

@@ -16,8 +16,7 @@ namespace YippeeBackflips
         public static TimeBasedExecutor Instance;
 
         /// <summary>
-        /// This list is static, so every instance shares it. It is rebuilt every frame in Update,
-        /// so any reference kept to an old list goes stale.
+        /// This list is static, so every instance shares it.
         /// </summary>
         public static List<TimedAction> Actions { get; private set; }
 
@@ -29,32 +28,26 @@ namespace YippeeBackflips
         }
 
         /// <summary>
-        /// Actions are run in insertion order. Anything not yet due is copied into a new list,
-        /// which replaces the old one at the end of the frame.
+        /// Actions are run in insertion order. The frame walks a copy of the list and takes each due
+        /// action out of the list before running it, so a callback that throws or cancels an action
+        /// leaves every other action queued.
         /// </summary>
         private void Update()
         {
-            List<TimedAction> cleanedActions = new List<TimedAction>();
+            TimedAction[] currentActions = Actions.ToArray();
 
-            for(int i = 0; i < Actions.Count; i++)
+            for(int i = 0; i < currentActions.Length; i++)
             {
-                TimedAction curAction = Actions[i];
+                TimedAction curAction = currentActions[i];
                 
                 // The check is a strict less-than, so an action scheduled for exactly the current
-                // Time.time runs on a later frame.
-                if(curAction.TimeToExecute < Time.time)
+                // Time.time runs on a later frame. An action cancelled earlier in the frame is no
+                // longer in the list and does not run.
+                if(curAction.TimeToExecute < Time.time && Actions.Remove(curAction))
                 {
                     curAction.Action();
-                    Actions[i] = null;
-                }
-                else
-                {
-                    cleanedActions.Add(curAction);
                 }
             }
-
-            
-            Actions = cleanedActions;
         }
 
         /// <summary>

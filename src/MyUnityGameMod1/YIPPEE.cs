@@ -36,7 +36,7 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
         IL.Player.ClassMechanicsArtificer += ArtiJumpHookIL;
         IL.Scavenger.Jump += ScavJumpHookIL;
         IL.Player.Jump += PlayerJumpHookIL;
-        fbe = gameObject.AddComponent<TimeBasedExecutor>();
+        timeBasedExecutor = gameObject.AddComponent<TimeBasedExecutor>();
     }
 
     public void OnDisable()
@@ -412,7 +412,7 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
             // the new one plays at now + 0.1 s. The queue is capped at 31 entries, about one
             // second of cries.
             if(TimeBasedExecutor.Actions.Count < 31)
-                fbe.ExecuteAtTime(YippeeAction, TimeBasedExecutor.Actions.Count * 0.033333333f + Time.time);
+                timeBasedExecutor.ExecuteAtTime(YippeeAction, TimeBasedExecutor.Actions.Count * 0.033333333f + Time.time);
 
             System.Diagnostics.Debug.WriteLine(TimeBasedExecutor.Actions.Count);
             System.Diagnostics.Debug.WriteLine(TimeBasedExecutor.Actions.Max(x => x.TimeToExecute));
@@ -449,7 +449,7 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
 
     System.Random random = new System.Random();
     float lastYippeeTime = 0;
-    private TimeBasedExecutor fbe;
+    private TimeBasedExecutor timeBasedExecutor;
     private const float yeekYippeeCooldown = 0.8f;
     private const float minYippeeVelocity = 7;
 

@@ -58,10 +58,9 @@ namespace YippeeBackflips
             EnactTimedAction(action, atTime);
         }
 
-        private void EnactTimedAction(Action action, float inTime)
+        private void EnactTimedAction(Action action, float atTime)
         {
-            TimedAction coroutine = new TimedAction(action, inTime);
-            Actions.Add(coroutine);
+            Actions.Add(new TimedAction(action, atTime));
         }
 
         /// <summary>

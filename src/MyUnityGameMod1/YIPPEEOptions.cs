@@ -150,7 +150,7 @@ namespace MyUnityGameMod1
             List<UIelement> items = new List<UIelement>();
             // Only one column is used: every row starts at x = 0 and later offsets are fixed pixel
             // values.
-            curX = 0f; // First column
+            curX = initialX; // First column
 
             // The calls run top to bottom, and each one takes the current curY and then lowers it
             // by 30, so the call order sets the row order on screen. After all 11 rows, curY is
@@ -175,8 +175,8 @@ namespace MyUnityGameMod1
                 new OpLabel(new Vector2(0f, curY), new Vector2(100f, 20f), "YIPPEE TOGGLE:", FLabelAlignment.Left, false, null) { alignment = FLabelAlignment.Center },
                 new OpKeyBinder(KeycodeYippeeToggle, new Vector2(100f, curY - 5f), new Vector2(150f, 30f), true, OpKeyBinder.BindController.AnyController),
 
-                new OpLabel(new Vector2(0f, curY - 30f), new Vector2(100f, 20f), "MORE YIPPEE:", FLabelAlignment.Left, false, null) { alignment = FLabelAlignment.Center },
-                new OpCheckBox(EnableMoreYippee, new Vector2(160, curY - 30f - 5f)){ description = "SMART, PATIENT, AND METHODICAL ALGORITHM FOR MOAR YIPPEE"}
+                new OpLabel(new Vector2(0f, curY - entrySpacing), new Vector2(100f, 20f), "MORE YIPPEE:", FLabelAlignment.Left, false, null) { alignment = FLabelAlignment.Center },
+                new OpCheckBox(EnableMoreYippee, new Vector2(160, curY - entrySpacing - 5f)){ description = "SMART, PATIENT, AND METHODICAL ALGORITHM FOR MOAR YIPPEE"}
             });
             
 

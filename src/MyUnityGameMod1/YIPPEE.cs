@@ -298,7 +298,6 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
         if (!options.EnableYippeeYeekJump.Value) return;
         if (!options.EnableYippeeTransient) return;
         var rand = random.NextDouble();
-        var pitchy = options.PitchYippeeYeekJump.Value;
         if (rand > options.YippeeYeekJumpChance.Value)
         {
             return;
@@ -307,8 +306,7 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
         // 0.8 s.
         if (self.mainBodyChunk.vel.magnitude > minYippeeVelocity && Time.time - lastYippeeTime > yeekYippeeCooldown)
         {
-            var vol = options.VolumeYippeeYeekJump.Value;
-            PlayYippee(self.mainBodyChunk, vol, pitchy);
+            PlayYippee(self.mainBodyChunk, options.VolumeYippeeYeekJump.Value, options.PitchYippeeYeekJump.Value);
             lastYippeeTime = Time.time;
         }
     }
@@ -319,7 +317,6 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
         if (!options.EnableYippeeCaramelLizardJump.Value) goto jump;
         if (!options.EnableYippeeTransient) goto jump;
         var rand = random.NextDouble();
-        var pitchy = options.PitchYippeeCaramelLizardJump.Value;
         if(rand > options.YippeeCaramelLizardJumpChance.Value)
         {
             goto jump;
@@ -327,8 +324,7 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
         if (self.Template.type != MoreSlugcatsEnums.CreatureTemplateType.SpitLizard) goto jump;
         if (animation.value == Lizard.Animation.Lounge.value)
         {
-            var vol = options.VolumeYippeeCaramelLizardJump.Value;
-            PlayYippee(self.mainBodyChunk, vol, pitchy);
+            PlayYippee(self.mainBodyChunk, options.VolumeYippeeCaramelLizardJump.Value, options.PitchYippeeCaramelLizardJump.Value);
         }
     jump:
         orig(self, animation, forceAnimationChange);
@@ -339,7 +335,6 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
         if (!options.EnableYippeeCyanLizardJump.Value) goto jump;
         if (!options.EnableYippeeTransient) goto jump;
         var rand = random.NextDouble();
-        var pitchy = options.PitchYippeeCyanLizardJump.Value;
         if(rand > options.YippeeCyanLizardJumpChance.Value)
         {
             goto jump;
@@ -349,7 +344,7 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
         {
             var liz = self.lizard;
             if (liz.Template.type == CreatureTemplate.Type.CyanLizard)
-                PlayYippee(liz.mainBodyChunk, options.VolumeYippeeCyanLizardJump.Value, pitchy);
+                PlayYippee(liz.mainBodyChunk, options.VolumeYippeeCyanLizardJump.Value, options.PitchYippeeCyanLizardJump.Value);
         }
 
     jump:
@@ -366,7 +361,6 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
         if (!options.EnableYippeeJetfishSurfacing.Value) goto up;
         if (!options.EnableYippeeTransient) goto up;
         var rand = random.NextDouble();
-        var pitchy = options.PitchYippeeJetfishSurface.Value;
         var prevInWater = prevIsInWater.GetOrCreateValue(self);
         if (self.Submersion == 0)
             isInWater = false;
@@ -380,7 +374,7 @@ public class YIPPEE : BaseUnityPlugin // The name of this class should always be
             && self.mainBodyChunk.vel.y > yippeeVelocityRequirement)
         {
             prevYippeeTimeSecs = Time.time;
-            PlayYippee(self.mainBodyChunk, options.VolumeYippeeJetfishSurface.Value, pitchy);
+            PlayYippee(self.mainBodyChunk, options.VolumeYippeeJetfishSurface.Value, options.PitchYippeeJetfishSurface.Value);
         }
 
         prevInWater.Value = isInWater;
